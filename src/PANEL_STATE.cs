@@ -1,0 +1,6 @@
+public enum PANEL_STATE
+{
+    NORMAL,
+    PURCHASED,
+    APPLYIED,
+}

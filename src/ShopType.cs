@@ -1,0 +1,7 @@
+public enum ShopType
+{
+    Skin,
+    Decoration,
+    Item,
+    Building,
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is global state: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A run of the game for a test: a fresh data folder, the example's scene builders, and the log.
+/// </summary>
+public static class TestGame
+{
+    public static readonly List<string> Log = new List<string>();
+
+    // A new install: empty data folder, nothing loaded.
+    public static void NewInstall(string strSystemLanguage = "English")
+    {
+        string strDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", strDir);
+        Environment.SetEnvironmentVariable("GAME_SYSTEM_LANGUAGE", strSystemLanguage);
+        Restart();
+    }
+
+    // A new start of the program on the same data.
+    public static void Restart()
+    {
+        Engine.Reset();
+        Log.Clear();
+        Engine.Log = Log.Add;
+        foreach (Type t in typeof(Engine).Assembly.GetTypes()) ResetStatics(t);
+        Scenes.Register();
+    }
+
+    static void ResetStatics(Type t)
+    {
+        if (t.IsGenericTypeDefinition) return;
+        for (Type b = t; b != null; b = b.BaseType)
+        {
+            if (b.IsGenericType && !b.IsGenericTypeDefinition) ClearSingletonFields(b);
+        }
+        ClearSingletonFields(t);
+    }
+
+    static void ClearSingletonFields(Type t)
+    {
+        foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+        {
+            if (!f.IsLiteral && !f.IsInitOnly && (f.Name.ToLowerInvariant().Contains("instance")))
+                f.SetValue(null, null);
+        }
+    }
+
+    public static void Start(string strScene)
+    {
+        Engine.LoadScene(strScene);
+        Engine.Step();
+    }
+
+    public static T Find<T>() where T : Component
+    {
+        return Engine.Objects(false).SelectMany(go => go.GetComponents(typeof(T))).Cast<T>().FirstOrDefault();
+    }
+
+    public static bool Logged(string strPart)
+    {
+        return Log.Any(l => l.Contains(strPart));
+    }
+}
