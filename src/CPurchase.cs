@@ -64,7 +64,19 @@ public class CPurchase {
         MemoryStream memoryStream = new MemoryStream(EncryptedData);
         CryptoStream cryptoStream = new CryptoStream(memoryStream, Decryptor, CryptoStreamMode.Read);
         byte[] PlainText = new byte[EncryptedData.Length];
-        int DecryptedCount = cryptoStream.Read(PlainText, 0, PlainText.Length);
+        // A crypto stream may hand back less than was asked for, so it is read to its end. A
+        // table this password can't open still gives back the blocks read before its last one,
+        // as the single read did.
+        int DecryptedCount = 0;
+        int nRead;
+        try
+        {
+            while ((nRead = cryptoStream.Read(PlainText, DecryptedCount, PlainText.Length - DecryptedCount)) > 0)
+                DecryptedCount += nRead;
+        }
+        catch (CryptographicException)
+        {
+        }
         memoryStream.Close();
         cryptoStream.Close();
         string DecryptedData = Encoding.Unicode.GetString(PlainText, 0, DecryptedCount);

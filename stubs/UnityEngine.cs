@@ -339,7 +339,11 @@ namespace UnityEngine
         public static void Log(object message) { Engine.Output(message == null ? "Null" : message.ToString()); }
         public static void LogWarning(object message) { Log(message); }
         public static void LogError(object message) { Log(message); }
-        public static void LogException(Exception e) { Engine.Output("Exception: " + e); }
+        // The script's frames only: the stand-in's reflection calls are left out.
+        public static void LogException(Exception e)
+        {
+            Engine.Output("Exception: " + string.Join("\n", e.ToString().Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains("InvokeStub_")).Select(l => l.TrimEnd())));
+        }
     }
 
     public enum SystemLanguage { English, Korean, Japanese, Chinese, French, German, Spanish, Unknown }

@@ -70,3 +70,25 @@ public static class TestGame
         return Log.Any(l => l.Contains(strPart));
     }
 }
+
+public static class SavedThemes
+{
+    // Purchase info as the game saves it (CSkinManager.SaveSkin through CPurchase): six themes,
+    // id 0 the random slot, 1 the default theme owned, the others for sale.
+    public static void Save(int nCoin = 0)
+    {
+        JSON.JSONObject info = new JSON.JSONObject();
+        string[] titles = { "Random", "Default", "Christmas", "Egypt", "Paris", "China" };
+        for (int i = 0; i < titles.Length; i++)
+        {
+            JSON.JSONObject skin = new JSON.JSONObject();
+            skin.Add("st", i <= 1 ? (int)PANEL_STATE.PURCHASED : (int)PANEL_STATE.NORMAL);
+            skin.Add("ti", titles[i]);
+            skin.Add("ic", "icon_theme");
+            skin.Add("pr", i <= 1 ? 0 : 3000);
+            info.Add(i.ToString(), skin);
+        }
+        CPurchase.UpdatePurchaseInfo(info.ToString());
+        PlayerPrefs.SetInt("Coin", nCoin);
+    }
+}
