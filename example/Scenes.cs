@@ -88,6 +88,11 @@ public static class Scenes
         Share(ref main.m_objOptionDialog, option.gameObject);
         main.m_objOptionButtons = Children(main.m_objOptionPanel.transform, "Option Button", 4).ToArray();
         main.m_sprHighScore.sprite = Resources.Load("UI/img_main_town", typeof(Sprite)) as Sprite;
+        // The dialogs' labels are inside them.
+        foreach (GameObject text in new[] { main.m_objTextReviewTitle, main.m_objTextReviewDesc, main.m_objTextNotNow, main.m_objTextOk })
+            text.transform.SetParent(main.m_objReviewDialog.transform, false);
+        main.m_objTextNewGame.transform.SetParent(main.m_objPlaySubButtons.transform, false);
+        main.m_objTextContinue.transform.SetParent(main.m_objPlaySubButtons.transform, false);
         Hide(main.m_objReviewDialog, main.m_objPremiumVersionDialog, main.m_objLoading, main.m_objPlaySubButtons,
             main.m_objCityTempImg, main.m_objCityTempText);
     }
