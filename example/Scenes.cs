@@ -16,6 +16,29 @@ public static class Scenes
         Engine.RegisterScene("Shop", BuildShop);
         Engine.RegisterScene("Ranking", BuildRanking);
         Engine.RegisterScene("Tutorial", BuildTutorial);
+        Engine.RegisterPrefab("Prefabs/SkinPanel", BuildSkinPanel);
+        Engine.RegisterPrefab("Prefabs/DecorationPanel", BuildDecorationPanel);
+    }
+
+    // The labels of a panel are inside the images and buttons they belong to.
+    static void Inside(Component label, GameObject owner)
+    {
+        label.transform.SetParent(owner.transform, false);
+    }
+
+    static void BuildSkinPanel(GameObject obj)
+    {
+        CSkinPanel panel = obj.AddComponent<CSkinPanel>();
+        Inside(panel.m_uiTextApplied, panel.m_uiImgApplied);
+        Inside(panel.m_uiTextPreview, panel.m_uiBtnPreview.gameObject);
+        Add<Text>("Price", true, panel.m_uiBtnCoinBuy.transform);
+        Add<Text>("Price", true, panel.m_uiBtnIapBuy.transform);
+    }
+
+    static void BuildDecorationPanel(GameObject obj)
+    {
+        CDecorationPanel panel = obj.AddComponent<CDecorationPanel>();
+        Inside(panel.m_uiTextPrice, panel.m_objPriceInfo);
     }
 
     // A script added to an object that starts hidden gets Awake and Start only once it is shown.
@@ -107,7 +130,10 @@ public static class Scenes
         CMenuSwichingButton menu = Add<CMenuSwichingButton>("Menu Switching Button");
         for (int i = 0; i < 3; i++)
         {
-            menu.m_listMenuButtons.Add(Add<CMenuButton>("Menu Button " + i, true, menu.transform));
+            CMenuButton button = Add<CMenuButton>("Menu Button " + i, true, menu.transform);
+            // The tab's Button calls the tab, as set in the scene's inspector.
+            button.m_uiBtn.onClick.AddListener(button.OnClicked_Button);
+            menu.m_listMenuButtons.Add(button);
         }
 
         CShopManager shop = Add<CShopManager>("Shop Manager");
@@ -127,6 +153,12 @@ public static class Scenes
         itemShop.m_objPlannedCityItemBuyButtons = listButton.ToArray();
         itemShop.m_objItemCount.transform.SetParent(shop.m_objItemShopView.transform);
         itemShop.m_objItemCountText.transform.SetParent(shop.m_objItemShopView.transform);
+
+        shop.m_objThemeSkinGroup.transform.SetParent(shop.m_objThemeScrollView.transform, false);
+        shop.m_objDecorationSkinGroup.transform.SetParent(shop.m_objDecorationScrollView.transform, false);
+        foreach (GameObject text in new[] { shop.m_objTextAlertDlgTitle, shop.m_objTextAlertDlgDesc, shop.m_objTextAlertDlgOk })
+            text.transform.SetParent(shop.m_objAlertDlg.transform, false);
+        shop.m_objTextRandomDesc.transform.SetParent(shop.m_objRandomSkinText.transform, false);
 
         Hide(shop.m_objLoading, shop.m_objAlertDlg, shop.m_objRandomSkinText);
     }

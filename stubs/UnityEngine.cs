@@ -35,7 +35,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static Object Instantiate(Object original)
         {
-            if (original is GameObject obj) return obj.Clone(null);
+            if (original is GameObject obj) return Engine.BuildPrefab(obj.Clone(null), obj.name);
             if (original is Component comp) return comp.gameObject.Clone(null).GetComponent(comp.GetType());
             return original;
         }
@@ -626,6 +626,17 @@ namespace UnityEngine
         internal static void DestroyLater(Object obj, float fTime) { s_listDestroy.Add(new KeyValuePair<Object, float>(obj, fTime)); }
 
         public static void RegisterScene(string strName, Action builder) { s_dicScenes[strName] = builder; }
+
+        // A prefab is blank missing art; the host may give the copies of one (by its Resources
+        // path) what the prefab file would hold.
+        static readonly Dictionary<string, Action<GameObject>> s_dicPrefabs = new Dictionary<string, Action<GameObject>>();
+        public static void RegisterPrefab(string strPath, Action<GameObject> builder) { s_dicPrefabs[strPath] = builder; }
+        internal static GameObject BuildPrefab(GameObject copy, string strPath)
+        {
+            Action<GameObject> builder;
+            if (s_dicPrefabs.TryGetValue(strPath, out builder)) builder(copy);
+            return copy;
+        }
 
         // The scene loads at the start of the next frame, as Unity loads it after the current one.
         internal static AsyncOperation RequestLoad(string strName)
