@@ -178,6 +178,8 @@ public static class Scenes
         // Lesson one runs about 21 s and lesson two about 9 s; the bar spans both.
         tutorial.m_fStep1Timer = 21f;
         tutorial.m_fStep2Timer = 9f;
+        Inside(tutorial.m_layerTextNext, tutorial.m_objNextButtons);
+        Inside(tutorial.m_layerTextOnesmore, tutorial.m_objNextButtons);
 
         tutorial.m_listBase.AddRange(Children(tutorial.transform, "Base", 4));
         tutorial.m_listBlock.AddRange(Children(tutorial.transform, "Block", 4));
