@@ -206,6 +206,9 @@ public static class Scenes
         Share(ref game.m_clsShuffleTutorialDialog, shuffle);
         game.m_clsBlockGroupFirst.transform.localPosition = new Vector3(-1.7f, -7f, 0f);
         game.m_clsBlockGroupSecond.transform.localPosition = new Vector3(1.7f, -7f, 0f);
+        // The tutorial label follows the hand through the scene's camera.
+        Camera camera = Add<Camera>("Main Camera");
+        Share(ref game.m_objTutorialLabel.AddComponent<CWorldSpaceLabel>().m_mainCam, camera);
         Hide(game.m_objTutorialLabel);
 
         Add<CLeftTurnView>("Left Turn View");

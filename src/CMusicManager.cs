@@ -4,25 +4,11 @@ using UnityEngine;
 /// Effect sounds. The sound option is kept in PlayerPrefs and is on at first; effects play only
 /// while it is on. Kept across scenes.
 /// </summary>
-public class CMusicManager : MonoBehaviour
+public class CMusicManager : CSingletonGameObj<CMusicManager>
 {
-    private static CMusicManager g_Instance = null;
-    public static CMusicManager Instance
+    void Awake()
     {
-        get
-        {
-            if (g_Instance == null)
-            {
-                g_Instance = FindObjectOfType(typeof(CMusicManager)) as CMusicManager;
-
-                if (g_Instance == null)
-                {
-                    g_Instance = new GameObject("Music Manager").AddComponent<CMusicManager>();
-                    DontDestroyOnLoad(g_Instance.gameObject);
-                }
-            }
-            return g_Instance;
-        }
+        DontDestroyOnLoad(gameObject);
     }
 
     private AudioSource m_audioEffect;

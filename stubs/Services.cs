@@ -88,6 +88,8 @@ public class CLocalNotification
     static CLocalNotification g_Instance = null;
     public static CLocalNotification Instance { get { if (g_Instance == null) g_Instance = new CLocalNotification(); return g_Instance; } }
 
+    bool m_bScheduled;
+
     public bool IsNotificationOn { get { return PlayerPrefs.GetInt("NotificationOn", 1) == 1; } }
 
     public void NotificationOnOff(bool bOn)
@@ -100,10 +102,16 @@ public class CLocalNotification
     public void CreateNotification()
     {
         if (!IsNotificationOn) return;
+        m_bScheduled = true;
         Debug.Log("[notification] come-back reminder scheduled");
     }
 
-    public void ClearNotificationOnly() { Debug.Log("[notification] scheduled reminders cleared"); }
+    public void ClearNotificationOnly()
+    {
+        if (!m_bScheduled) return;
+        m_bScheduled = false;
+        Debug.Log("[notification] scheduled reminder cleared");
+    }
 }
 
 public class CAchievementManager

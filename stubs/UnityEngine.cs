@@ -373,7 +373,9 @@ namespace UnityEngine
             }
         }
 
+        [Obsolete("Use SceneManager.LoadScene")]
         public static void LoadLevel(string strName) { Engine.RequestLoad(strName); }
+        [Obsolete("Use SceneManager.LoadSceneAsync")]
         public static AsyncOperation LoadLevelAsync(string strName) { return Engine.RequestLoad(strName); }
         public static void OpenURL(string strUrl) { Debug.Log("[browser] open " + strUrl); }
         public static void Quit() { Debug.Log("[app] quit"); Engine.QuitRequested = true; }

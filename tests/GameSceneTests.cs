@@ -83,11 +83,7 @@ public class GameSceneTests
     [Fact]
     public void GameCountsThePlayAndRestoresTheSavedBoardOnlyWhenAsked()
     {
-        List<BlockInfo> listBoard = new List<BlockInfo>();
-        for (int y = 0; y < 6; y++)
-            for (int x = 0; x < 6; x++)
-                listBoard.Add(new BlockInfo(new AXIS(x, y), !(x == 5 && y == 5), (x + y) % 4, CBlock.Property.Green, BlockItemType.None));
-        CPlayBackup.Instance.SaveBackup(2, 1, false, listBoard, 10);
+        CPlayBackup.Instance.SaveBackup(2, 1, false, TestGame.Board((x, y) => x == 5 && y == 5 ? -2 : (x + y) % 4), 10);
 
         CGameManager game = StartGame();
         Assert.Equal(1, PlayerPrefs.GetInt("PlayCount"));
@@ -111,11 +107,7 @@ public class GameSceneTests
     [Fact]
     public void ContinueFromMainBringsTheSavedBoardBack()
     {
-        List<BlockInfo> listBoard = new List<BlockInfo>();
-        for (int y = 0; y < 6; y++)
-            for (int x = 0; x < 6; x++)
-                listBoard.Add(new BlockInfo(new AXIS(x, y), true, x, CBlock.Property.Green, BlockItemType.None));
-        CPlayBackup.Instance.SaveBackup(2, 1, false, listBoard, 10);
+        CPlayBackup.Instance.SaveBackup(2, 1, false, TestGame.Board((x, y) => x), 10);
         PlayerPrefs.SetInt("PlayCount", 4);
         TestGame.Start("Main");
         TestGame.Find<CMainManager>().OnClicked_Continue();

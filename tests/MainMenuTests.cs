@@ -164,11 +164,7 @@ public class MainMenuTests
         Engine.Run(0.2f);
         Assert.Equal("Game", Engine.CurrentScene);
 
-        List<BlockInfo> listBoard = new List<BlockInfo>();
-        for (int y = 0; y < 6; y++)
-            for (int x = 0; x < 6; x++)
-                listBoard.Add(new BlockInfo(new AXIS(x, y), true, 1, CBlock.Property.Green, BlockItemType.None));
-        CPlayBackup.Instance.SaveBackup(1, 0, false, listBoard, 3);
+        CPlayBackup.Instance.SaveBackup(1, 0, false, TestGame.Board((x, y) => 1), 3);
 
         CMainManager main = StartMain(2);
         main.OnClicked_Play();

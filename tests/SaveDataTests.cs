@@ -10,10 +10,7 @@ public class SaveDataTests
     [Fact]
     public void PlayBackupSavesBoardAndGroupAndLoadsThemBack()
     {
-        List<BlockInfo> listBoard = new List<BlockInfo>();
-        for (int y = 0; y < 6; y++)
-            for (int x = 0; x < 6; x++)
-                listBoard.Add(new BlockInfo(new AXIS(x, y), x != 5, x + y, CBlock.Property.Green, BlockItemType.None));
+        List<BlockInfo> listBoard = TestGame.Board((x, y) => x == 5 ? -2 : x + y);
         CPlayBackup.Instance.SaveBackup(3, 2, true, listBoard, 17);
         CPlayBackup.Instance.SaveGroupBackup(1, CBlockGroup.BlockType.Single, new List<BlockInfo> { listBoard[7] });
 
@@ -26,7 +23,7 @@ public class SaveDataTests
         Assert.True(bAd);
         Assert.Equal(36, listLoaded.Count);
         BlockInfo cell = listLoaded.Find(b => b.axis.X == 5 && b.axis.Y == 4);
-        Assert.Equal(9, cell.nLevel);
+        Assert.Equal(-2, cell.nLevel);
         Assert.False(cell.bEnable);
 
         CBlockGroup.BlockType type;

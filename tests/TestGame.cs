@@ -65,6 +65,16 @@ public static class TestGame
         return Engine.Objects(false).SelectMany(go => go.GetComponents(typeof(T))).Cast<T>().FirstOrDefault();
     }
 
+    // A 6x6 board with the level each cell is given; a cell at level -2 is disabled.
+    public static List<BlockInfo> Board(Func<int, int, int> level)
+    {
+        List<BlockInfo> list = new List<BlockInfo>();
+        for (int y = 0; y < 6; y++)
+            for (int x = 0; x < 6; x++)
+                list.Add(new BlockInfo(new AXIS(x, y), level(x, y) != -2, level(x, y), CBlock.Property.Green, BlockItemType.None));
+        return list;
+    }
+
     public static bool Logged(string strPart)
     {
         return Log.Any(l => l.Contains(strPart));
