@@ -17,9 +17,12 @@ public static class TestGame
     public static readonly List<string> Log = new List<string>();
 
     // A new install: empty data folder, nothing loaded.
+    static string s_strDataDir;
+
     public static void NewInstall(string strSystemLanguage = "English")
     {
-        string strDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        if (s_strDataDir != null && Directory.Exists(s_strDataDir)) Directory.Delete(s_strDataDir, true);
+        string strDir = s_strDataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", strDir);
         Environment.SetEnvironmentVariable("GAME_SYSTEM_LANGUAGE", strSystemLanguage);
         Restart();
@@ -29,6 +32,8 @@ public static class TestGame
     public static void Restart()
     {
         Engine.Reset();
+        // Numbers as the host prints them ("1,500").
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
         Log.Clear();
         Engine.Log = Log.Add;
         foreach (Type t in typeof(Engine).Assembly.GetTypes()) ResetStatics(t);
