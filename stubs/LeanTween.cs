@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 public enum LeanTweenType
 {
-    notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
+    linear, easeOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
     easeOutQuart, easeInElastic, easeOutElastic, easeSpring,
 }
 
@@ -83,8 +83,6 @@ public static class LeanTween
         switch (ease)
         {
             case LeanTweenType.easeOutQuad: return 1f - (1f - t) * (1f - t);
-            case LeanTweenType.easeInQuad: return t * t;
-            case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
             case LeanTweenType.easeInCubic: return t * t * t;
             case LeanTweenType.easeOutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
             case LeanTweenType.easeInOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - 4f * (1f - t) * (1f - t) * (1f - t);

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> m_listAction = new List<UnityAction>();
         public void AddListener(UnityAction call) { m_listAction.Add(call); }
-        public void RemoveAllListeners() { m_listAction.Clear(); }
         public void Invoke() { foreach (UnityAction call in m_listAction.ToArray()) call(); }
     }
 }

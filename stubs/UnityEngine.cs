@@ -337,8 +337,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Engine.Output(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Log(message); }
-        public static void LogError(object message) { Log(message); }
         // The script's frames only: the stand-in's reflection calls are left out.
         public static void LogException(Exception e)
         {
@@ -411,10 +409,8 @@ namespace UnityEngine
             JsonElement e;
             return Prefs.TryGetValue(strKey, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : strDefault;
         }
-        public static bool HasKey(string strKey) { return Prefs.ContainsKey(strKey); }
         public static void SetInt(string strKey, int nValue) { Prefs[strKey] = JsonSerializer.SerializeToElement(nValue); Save(); }
         public static void SetString(string strKey, string strValue) { Prefs[strKey] = JsonSerializer.SerializeToElement(strValue); Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs)); }
         // Forgets what was read, so the next use reads the file again (a new run).
         internal static void Reload() { s_dicPrefs = null; }
@@ -473,7 +469,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator *(Vector3 a, float f) { return new Vector3(a.x * f, a.y * f, a.z * f); }
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
@@ -489,10 +484,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color Lerp(Color x, Color y, float t)
-        {
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
         public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
@@ -511,7 +502,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static float Clamp01(float f) { return f < 0f ? 0f : f > 1f ? 1f : f; }
     }
 
     public static class Random
@@ -522,7 +512,7 @@ namespace UnityEngine
         public static float Range(float fMin, float fMax) { return fMin + (float)s_random.NextDouble() * (fMax - fMin); }
     }
 
-    public enum TextureFormat { ARGB32, RGBA32, RGB24 }
+    public enum TextureFormat { ARGB32 }
 
     public class Texture2D : Object
     {
@@ -543,14 +533,13 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public float pixelsPerUnit { get; private set; }
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float fPixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = fPixelsPerUnit, name = texture.name };
+            return new Sprite { rect = rect, pixelsPerUnit = fPixelsPerUnit, name = texture.name };
         }
     }
 
@@ -561,8 +550,6 @@ namespace UnityEngine
     // Playing prints the clip's name: the speaker stands in.
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public void Play() { PlayOneShot(clip); }
         public void PlayOneShot(AudioClip audioClip) { if (audioClip != null) Debug.Log("[sound] " + audioClip.name); }
     }
 
