@@ -50,10 +50,9 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            foreach (GameObject go in Engine.Objects())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.m_listComponent)
-                        if (type.IsInstanceOfType(c) && !c.m_bDestroyed) return c;
+            foreach (GameObject go in Engine.Objects(true))
+                foreach (Component c in go.m_listComponent)
+                    if (type.IsInstanceOfType(c) && !c.m_bDestroyed) return c;
             return null;
         }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType(typeof(T)) as T; }
@@ -294,7 +293,6 @@ namespace UnityEngine
             localScale = other.localScale;
             localRotation = other.localRotation;
         }
-        internal override Component Copy() { throw new InvalidOperationException(); }
     }
 
     public class RectTransform : Transform
@@ -610,7 +608,6 @@ namespace UnityEngine
         internal static void Output(string strLine) { Log?.Invoke(strLine); }
         internal static void Register(GameObject go) { s_listObjects.Add(go); }
         internal static void Unregister(GameObject go) { s_listObjects.Remove(go); }
-        internal static IEnumerable<GameObject> Objects() { return s_listObjects.ToArray(); }
         public static IEnumerable<GameObject> Objects(bool bActiveOnly) { return s_listObjects.Where(go => !bActiveOnly || go.activeInHierarchy).ToArray(); }
         internal static void DestroyLater(Object obj, float fTime) { s_listDestroy.Add(new KeyValuePair<Object, float>(obj, fTime)); }
 
