@@ -215,6 +215,12 @@ public static class Scenes
         Add<CAlertLeftTurn>("Alert Left Turn");
         Add<CTurnItemProgress>("Turn Item Progress");
         Add<CGameOverDialog>("Game Over Dialog", false);
-        Add<CTownLevelupDialog>("Town Levelup Dialog", false);
+        // Each celebration effect keeps its renderer on CParticleSort's sorting layer.
+        CTownLevelupDialog levelup = Add<CTownLevelupDialog>("Town Levelup Dialog", false);
+        foreach (ParticleSystem pts in new[] { levelup.m_ptsCelebrate1, levelup.m_ptsCelebrate2 })
+        {
+            pts.gameObject.AddComponent<Renderer>();
+            pts.gameObject.AddComponent<CParticleSort>();
+        }
     }
 }

@@ -32,7 +32,7 @@ public class CBilling
     }
 
     // For tests only: the store answers this product as paid.
-    public void SetPaidForTest(string strProductId) { m_setPaid.Add(strProductId); }
+    internal void SetPaidForTest(string strProductId) { m_setPaid.Add(strProductId); }
 }
 
 public class CAdManager
@@ -62,7 +62,7 @@ public class CAdManager
     public bool IsSkipAd() { return m_bSkipAd; }
 
     // For tests only: the next ads count as watched.
-    public void SetWatchedForTest(bool bWatched) { m_bWatchForTest = bWatched; }
+    internal void SetWatchedForTest(bool bWatched) { m_bWatchForTest = bWatched; }
 }
 
 public class CAnalyticsManager : MonoBehaviour
