@@ -76,7 +76,7 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void AdBonusCannotBeWatchedSoNoCoinsAndTheTailComesBack()
+    public void AdBonusPaysOnlyAWatchedAdAndASkippedOneBringsTheTailBack()
     {
         Collected("LastBonusCoinTime", 60);
         CMainManager main = StartMain(1, 100);
@@ -93,6 +93,13 @@ public class MainMenuTests
         Assert.True(plane.m_uiBtnTail.gameObject.activeSelf);
         Assert.Equal(100, CCoinManager.Instance.GetCoin());
         Assert.True(CCoinManager.Instance.IsNeedShowBonusCoin(true));
+
+        CAdManager.Instance.SetWatchedForTest(true);
+        plane.m_uiBtnTail.onClick.Invoke();
+        Engine.Run(2.5f);
+        Assert.Equal(200, CCoinManager.Instance.GetCoin());
+        Assert.False(plane.m_uiBtnTail.gameObject.activeSelf);
+        Assert.False(CCoinManager.Instance.IsNeedShowBonusCoin(true));
     }
 
     [Fact]
