@@ -52,12 +52,6 @@ public class CCacheData
         {
             arr.Add(item);
         }
-        // Drops the oldest entry before the duplicate check, so a key holding ten entries loses
-        // one even when the new pair turns out to be a duplicate.
-        if (tValue.Length >= 10)
-        {
-            tValue.Remove(0);
-        }
         var duplicated = false;
         foreach (var item in tValue)
         {
@@ -74,7 +68,14 @@ public class CCacheData
             }
         }
         if (!duplicated)
+        {
+            // Only a new pair makes room, by dropping the oldest of ten entries.
+            if (tValue.Length >= 10)
+            {
+                tValue.Remove(0);
+            }
             tValue.Add(arr);
+        }
         // The key was removed above, so adding it back leaves a single entry for it.
         tCacheData.Add(strKey, tValue);
         PlayerPrefs.SetString("Cache", tCacheData.ToString());

@@ -282,10 +282,10 @@ public class CEasyTutorial : MonoBehaviour
 		for( int nIndex = 0; nIndex < m_listBlock.Count; ++nIndex )
 		{
 			GameObject objBlock = m_listBlock[nIndex];
-			LeanTween.move( objBlock, m_listStart[nIndex],0.01f).setDelay(1.0f );
+			LeanTween.moveLocal( objBlock, m_listStart[nIndex],0.01f).setDelay(1.0f );
 		}
-		// Step_Seven fades blocks back in at 0.5 s, overlapping the pending move at 1.0 s.
-		DelayedCall ( Step_Seven, 0.5f );
+		// Step_Seven fades blocks back in at 1.0 s, once they are hidden and back at their starts.
+		DelayedCall ( Step_Seven, 1.0f );
 
 	}
 

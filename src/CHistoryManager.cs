@@ -156,7 +156,7 @@ public class CHistoryManager {
 
     public bool IsTopScore(int nScore)
     {
-        if (m_listHistory.Count <= m_nMaxHistoryCount)
+        if (m_listHistory.Count < m_nMaxHistoryCount)
         {
             return true;
         }
@@ -252,7 +252,7 @@ public class CHistoryManager {
             else
                 return 1;
         });
-        if ((m_nMaxHistoryCount + 1) < m_listHistory.Count)
+        if (m_nMaxHistoryCount < m_listHistory.Count)
         {
             for (int n = m_nMaxHistoryCount; n < m_listHistory.Count; n++)
             {

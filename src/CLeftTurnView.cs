@@ -51,6 +51,8 @@ public class CLeftTurnView : MonoBehaviour {
             // Counts up ten turns per second, so adding 5 turns takes about 0.5 s. The text is
             // refreshed only when the integer part changes.
             m_fDisplayLeftTurn += Time.deltaTime / 0.1f;
+            if (m_fDisplayLeftTurn > m_nLeftTurn)
+                m_fDisplayLeftTurn = m_nLeftTurn;
 
             if (nDisplayTurn != (int)m_fDisplayLeftTurn)
             {
@@ -203,9 +205,12 @@ public class CLeftTurnView : MonoBehaviour {
             float f_shakeCycle = 0.3f;
             
             // Moves 5 left over half a cycle, then ping-pongs between -5 and +5 around the saved
-            // x, each swing 0.3 s.
-            LeanTween.moveLocalX(m_objLeftTurnInfo, m_vecLeftTurnInfoPos.x - f_shakeWidth, f_shakeCycle / 2f);
+            // x, each swing 0.3 s. The first move's id marks the shake as running, so a stop
+            // during it ends this shake before its loop starts.
+            int nFirstTweenId = m_nTweenId = LeanTween.moveLocalX(m_objLeftTurnInfo, m_vecLeftTurnInfoPos.x - f_shakeWidth, f_shakeCycle / 2f).id;
             yield return new WaitForSeconds(f_shakeCycle/2f);
+            if (m_nTweenId != nFirstTweenId)
+                yield break;
             m_nTweenId = LeanTween.moveLocalX(m_objLeftTurnInfo, m_vecLeftTurnInfoPos.x + f_shakeWidth, f_shakeCycle).id;
             LeanTween.description(m_nTweenId).setLoopPingPong().setEase(LeanTweenType.easeInOutCubic);
             m_bShakingAction = true;

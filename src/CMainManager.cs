@@ -56,6 +56,7 @@ public class CMainManager : MonoBehaviour
 	public GameObject	m_objTextContinue;
 
 	private	CTouchGuide	m_clsTouchGuide = null;
+	private	VoxelBusters.NativePlugins.WebView	m_clsWebView = null;
 	
 	private float 	m_fEventTime;
 	private int 	m_nPremiumBtnTweenId;
@@ -184,10 +185,15 @@ public class CMainManager : MonoBehaviour
 
     void OnApplicationPause(bool pauseStatus) 
 	{
-        if ( pauseStatus == false ) 
+        // Going away schedules the come-back reminder; coming back clears it.
+        if ( pauseStatus ) 
 		{
 			CLocalNotification.Instance.CreateNotification();
         } 
+		else
+		{
+			CLocalNotification.Instance.ClearNotificationOnly();
+		}
     }
 	
 	private void InitCoinInfo()
@@ -783,8 +789,11 @@ public class CMainManager : MonoBehaviour
 	
 	public void ShowOtherGame()
 	{
-		GameObject 	objWebViewHandler = new GameObject();
-		VoxelBusters.NativePlugins.WebView	webview = objWebViewHandler.AddComponent< VoxelBusters.NativePlugins.WebView >(); // create webview object
+		// One web view object serves every call.
+		if ( m_clsWebView == null )
+			m_clsWebView = new GameObject().AddComponent< VoxelBusters.NativePlugins.WebView >(); // create webview object
+		GameObject 	objWebViewHandler = m_clsWebView.gameObject;
+		VoxelBusters.NativePlugins.WebView	webview = m_clsWebView;
 		objWebViewHandler.SetActive( true );
         webview.BackgroundColor = new Color(0f, 0f, 0f, 1f);       
         webview.SetFullScreenFrame();                                       // set webview frame

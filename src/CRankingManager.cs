@@ -63,9 +63,14 @@ public class CRankingManager : MonoBehaviour {
     {
         Debug.Log("OnApplicationPause " + pauseStatus);
 
-        if (pauseStatus == false)
+        // Going away schedules the come-back reminder; coming back clears it.
+        if (pauseStatus)
         {
             CLocalNotification.Instance.CreateNotification();
+        }
+        else
+        {
+            CLocalNotification.Instance.ClearNotificationOnly();
         }
     }
 
@@ -73,7 +78,8 @@ public class CRankingManager : MonoBehaviour {
     {
     }
 
-    void CheckAthenticated()
+    // Runs onSignedIn at once when signed in, else once the asynchronous sign-in succeeds.
+    void CheckAthenticated(System.Action onSignedIn)
     {
         if (NPBinding.GameServices.LocalUser.IsAuthenticated == false)
         {
@@ -83,6 +89,7 @@ public class CRankingManager : MonoBehaviour {
                 {
                     Debug.Log("Sign-In Successfully");
                     Debug.Log("Local User Details : " + NPBinding.GameServices.LocalUser.ToString());
+                    onSignedIn();
                 }
                 else
                 {
@@ -90,22 +97,24 @@ public class CRankingManager : MonoBehaviour {
                 }
             });
         }
+        else
+        {
+            onSignedIn();
+        }
     }
 
 	public void OnClicked_Achievement()
 	{
         CMusicManager.Instance.PlayerEffect("Sounds/ButtonClicked");
-        CheckAthenticated();
-        NPBinding.GameServices.ShowAchievementsUI((string _error) => { Debug.Log("Closed achievement UI." + _error); });
+        CheckAthenticated(() => NPBinding.GameServices.ShowAchievementsUI((string _error) => { Debug.Log("Closed achievement UI." + _error); }));
         CSingletonGameObj<CAnalyticsManager>.Instance.SetSingleEventData(CAnalyticsManager.gameService, "AchievementShow", 1);
 	}
 
 	public void OnClicked_GlobalRanking()
 	{
         CMusicManager.Instance.PlayerEffect("Sounds/ButtonClicked");
-        CheckAthenticated();
-        NPBinding.GameServices.ShowLeaderboardUIWithID("<leaderboard-id>", eLeaderboardTimeScope.ALL_TIME,
-            (string _error) => { Debug.Log("Closed leaderboard UI." + _error); });
+        CheckAthenticated(() => NPBinding.GameServices.ShowLeaderboardUIWithID("<leaderboard-id>", eLeaderboardTimeScope.ALL_TIME,
+            (string _error) => { Debug.Log("Closed leaderboard UI." + _error); }));
         CSingletonGameObj<CAnalyticsManager>.Instance.SetSingleEventData(CAnalyticsManager.gameService, "gameCenterShow", 1);
 	}
 

@@ -877,10 +877,14 @@ public class CShopManager : MonoBehaviour
 	{
         Debug.Log("OnApplicationPause " + pauseStatus);
 
-		// When the app resumes, this schedules notifications. OnEnable clears them.
-		if (!pauseStatus)
+		// Going away schedules the come-back reminder; coming back, like OnEnable, clears it.
+		if (pauseStatus)
 		{
 			CLocalNotification.Instance.CreateNotification();
+		}
+		else
+		{
+			CLocalNotification.Instance.ClearNotificationOnly();
 		}
 	}
 

@@ -12,7 +12,7 @@ public class CTextTypeWriter : MonoBehaviour {
     private System.Action m_OnFinished = null;
 
 	// Use this for initialization
-	void Start () {
+	void Awake () {
         m_strGoal = string.Empty;
         m_strCurrent = string.Empty;
         m_text.font = CLocalizationManager.Instance.GetFont();
@@ -59,8 +59,8 @@ public class CTextTypeWriter : MonoBehaviour {
         m_strCurrent = string.Empty;
         m_strGoal = strText;
         // fInterval is the total typing time, spread per character: 2 seconds over 10 characters
-        // gives 0.2 seconds each. Empty text divides by zero.
-        m_fInterval = fInterval / strText.Length;
+        // gives 0.2 seconds each. Empty text counts as one character, so it still finishes.
+        m_fInterval = fInterval / Mathf.Max(1, strText.Length);
         m_fDelay = fDelay;
         m_OnFinished = onFinished;
         m_bTypeFinished = false;
@@ -72,7 +72,7 @@ public class CTextTypeWriter : MonoBehaviour {
         // fInterval.
         m_strCurrent = m_strGoal;
         m_strGoal = m_strGoal + strText;
-        m_fInterval = fInterval / strText.Length;
+        m_fInterval = fInterval / Mathf.Max(1, strText.Length);
         m_fDelay = fDelay;
         m_OnFinished = onFinished;
         m_bTypeFinished = false;

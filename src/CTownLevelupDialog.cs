@@ -391,6 +391,8 @@ public class CTownLevelupDialog : MonoBehaviour
 		if (!CItemManager.Instance.IsUnlimitedItem ()) {
 			int nItemCount = CItemManager.Instance.GetItemCount ();
 			m_uiTextItemCount.text = string.Format ("x{0}", nItemCount);
+			// A close during the pop stops this before the label shrinks back.
+			m_objItemCount.transform.localScale = new Vector3 (1f, 1f, 1f);
             
 			// 1.5초 딜레이
 			yield return new WaitForSeconds (fDelay);
@@ -425,6 +427,8 @@ public class CTownLevelupDialog : MonoBehaviour
 		} else {
 			m_objTextReward2.GetComponent<Text> ().text = CLocalizationManager.Instance.GetLocString ("TEXT_TOWNLEVELUP_SHUFFLE");
 			m_objTextReward2.GetComponent<Text> ().font = CLocalizationManager.Instance.GetFont ();
+
+			m_objShuffle.GetComponent<Image>().sprite = Resources.Load("UI/bonus_shuffle", typeof(Sprite)) as Sprite;
 		}
 
         // Item clears show only the population reward; shuffle and field are hidden whatever their

@@ -74,8 +74,8 @@ public class CTutorialAnimator : MonoBehaviour
 	void OnScaleUpFinished()
 	{
 		// Unity cannot start a coroutine on an inactive object, so the loop ends here if the
-		// animator was deactivated mid-tween.
-		if(gameObject.activeSelf)
+		// animator or a parent was deactivated mid-tween.
+		if(gameObject.activeInHierarchy)
 			StartCoroutine (MakeFingerLoopAction (m_vecMoveSource, m_vecMoveDest));
 	}
 

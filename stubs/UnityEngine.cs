@@ -500,6 +500,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+        public static int Max(int a, int b) { return Math.Max(a, b); }
     }
 
     public static class Random

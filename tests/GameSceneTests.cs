@@ -81,6 +81,36 @@ public class GameSceneTests
     }
 
     [Fact]
+    public void LessonTwoPutsTheBlocksBackAtTheirStartsWhileHidden()
+    {
+        TestGame.Start("Tutorial");
+        CEasyTutorial tutorial = TestGame.Find<CEasyTutorial>();
+        Engine.Run(22f);
+        Assert.True(tutorial.m_objNextButtons.activeSelf);
+        tutorial.transform.position = new Vector3(0f, 3f, 0f);
+        SpriteRenderer block = tutorial.m_listBlock[2].GetComponent<SpriteRenderer>();
+
+        tutorial.Onclicked_NextButton();
+        Engine.Run(0.97f);
+        Assert.InRange(block.color.a, 0f, 0.1f);
+        Engine.Run(0.6f);
+        Assert.Equal(new Vector3(-1.7f, -1.8f, 0f), block.transform.localPosition);
+        Assert.Equal(1f, block.color.a);
+    }
+
+    [Fact]
+    public void TypeWriterTypesTextSetInTheFrameItIsCreated()
+    {
+        TestGame.Start("Tutorial");
+        CTextTypeWriter writer = new GameObject("Writer").AddComponent<CTextTypeWriter>();
+        bool bFinished = false;
+        writer.SetText("Hi", 0.2f, () => bFinished = true);
+        Engine.Run(0.5f);
+        Assert.Equal("Hi", writer.m_text.text);
+        Assert.True(bFinished);
+    }
+
+    [Fact]
     public void GameCountsThePlayAndRestoresTheSavedBoardOnlyWhenAsked()
     {
         CPlayBackup.Instance.SaveBackup(2, 1, false, TestGame.Board((x, y) => x == 5 && y == 5 ? -2 : (x + y) % 4), 10);

@@ -88,12 +88,12 @@ public class OptionTests
         option.OnClicekd_Alarm();
         Assert.Equal("UI/icon_noti_off", option.m_uiImgAlarm.sprite.name);
         TestGame.Log.Clear();
-        Engine.SendApplicationPause(false);
+        Engine.SendApplicationPause(true);
         Assert.False(TestGame.Logged("come-back reminder scheduled"));
 
         option.OnClicekd_Alarm();
         Assert.Equal("UI/icon_noti_on", option.m_uiImgAlarm.sprite.name);
-        Engine.SendApplicationPause(false);
+        Engine.SendApplicationPause(true);
         Assert.True(TestGame.Logged("come-back reminder scheduled"));
     }
 

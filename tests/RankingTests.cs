@@ -39,19 +39,19 @@ public class RankingTests
     }
 
     [Fact]
-    public void GameServicesButtonsTrySignInShowTheirScreenAndReport()
+    public void GameServicesButtonsTrySignInOpenTheirScreenOnlyOnceSignedInAndReport()
     {
         TestGame.Start("Ranking");
         CRankingManager ranking = TestGame.Find<CRankingManager>();
         ranking.OnClicked_Achievement();
         Assert.True(TestGame.Logged("Sign-In Failed"));
-        Assert.True(TestGame.Logged("would open the achievements screen"));
+        Assert.False(TestGame.Logged("would open the achievements screen"));
         Assert.True(TestGame.Logged("[analytics] gameService AchievementShow 1"));
 
         TestGame.Log.Clear();
         ranking.OnClicked_GlobalRanking();
         Assert.True(TestGame.Logged("Sign-In Failed"));
-        Assert.True(TestGame.Logged("would open the leaderboard"));
+        Assert.False(TestGame.Logged("would open the leaderboard"));
         Assert.True(TestGame.Logged("[analytics] gameService gameCenterShow 1"));
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -74,6 +75,21 @@ public class SaveDataTests
     }
 
     [Fact]
+    public void HistoryKeepsTheTwentyBestAndDeletesTheDroppedPicture()
+    {
+        for (int i = 1; i <= 20; i++) CHistoryManager.Instance.SetHistory(i * 10, 1, "Rank_" + i + ".png", 1);
+        Assert.False(CHistoryManager.Instance.IsTopScore(5));
+        Assert.True(CHistoryManager.Instance.IsTopScore(15));
+
+        string strLowest = Path.Combine(Application.persistentDataPath, "Rank_1.png");
+        File.WriteAllText(strLowest, "");
+        CHistoryManager.Instance.SetHistory(15, 1, "Rank_15.png", 1);
+        Assert.Equal(15, CHistoryManager.Instance.GetHistoryList()[19].nScore);
+        Assert.Equal("", PlayerPrefs.GetString("hiscore_20"));
+        Assert.False(File.Exists(strLowest));
+    }
+
+    [Fact]
     public void CacheKeepsTenPairsDropsDuplicatesAndHandsEachPairOnce()
     {
         for (int i = 0; i < 12; i++) CCacheData.Instance.SetData("share", new[] { "k" + i, "v" + i });
@@ -81,10 +97,10 @@ public class SaveDataTests
 
         List<string> listGot = new List<string>();
         Assert.True(CCacheData.Instance.GetData("share", (a, b) => listGot.Add(a + "=" + b)));
-        // The oldest are dropped first; the repeated pair is kept once (and still cost a slot).
-        Assert.Equal(9, listGot.Count);
-        Assert.Equal("k3=v3", listGot[0]);
-        Assert.Equal("k11=v11", listGot[8]);
+        // The oldest are dropped first; the repeated pair is kept once and costs no slot.
+        Assert.Equal(10, listGot.Count);
+        Assert.Equal("k2=v2", listGot[0]);
+        Assert.Equal("k11=v11", listGot[9]);
         Assert.False(CCacheData.Instance.GetData("share", (a, b) => listGot.Add(a)));
     }
 
