@@ -29,8 +29,8 @@ public class CCoinView : MonoBehaviour
 		{
 			int nAnimationCount = 5;
 			float fTotalAnimationTime = 1f;
-			float nFrom = 1.3f;
-			float nTo = 1f;
+			float fFrom = 1.3f;
+			float fTo = 1f;
 			float fAnimationTime = fTotalAnimationTime / nAnimationCount;
 			bool bAnimationToggle = true;
 
@@ -45,8 +45,8 @@ public class CCoinView : MonoBehaviour
 			{
 				// The step shrinks linearly. With 1.3→1 over 5 steps it is 0.3, 0.24, 0.18, 0.12,
 				// 0.06, giving scales 1.3, 0.76, 1.18, 0.88, 1.06.
-				float fScaleAnimDiff = ((nFrom - nTo) / nAnimationCount) * (nAnimationCount - nAnimationCnt);
-				float fScaleAnimTo = nTo;
+				float fScaleAnimDiff = ((fFrom - fTo) / nAnimationCount) * (nAnimationCount - nAnimationCnt);
+				float fScaleAnimTo = fTo;
 				if (bAnimationToggle)
 				{
 					fScaleAnimTo += fScaleAnimDiff;
@@ -68,7 +68,7 @@ public class CCoinView : MonoBehaviour
 			}
 
 			iTween.ScaleTo(m_objCoinImage, iTween.Hash(
-				"scale", new Vector3(nTo, nTo, 1f),
+				"scale", new Vector3(fTo, fTo, 1f),
 				"delay", fDelay,
 				"time", fAnimationTime));
 		}

@@ -40,7 +40,7 @@ public class CGameOverDialog : MonoBehaviour  {
 
 	private bool		m_bBestScore;
 
-	private int			m_nShuffleTweenId;
+	private int			m_nBonusCoinTweenId;
 
 	void Start()
 	{
@@ -171,15 +171,15 @@ public class CGameOverDialog : MonoBehaviour  {
 		// The start height of 125 comes from 50 + 75 as noted, and the tween then moves it to 140.
 		// That is a 15-unit bob, ping-ponging every 0.75 s.
 		m_uiImageBonusCoin.gameObject.transform.localPosition = new Vector3(0f, 125f, 0f); // 50 + 75(130) / 2
-		m_nShuffleTweenId = LeanTween.moveLocalY(m_uiImageBonusCoin.gameObject, 140f, 0.75f ).id; // 50 + 75(130) / 2 + 5
-		LeanTween.description(m_nShuffleTweenId).setLoopPingPong().setEase(LeanTweenType.easeInOutCubic);
+		m_nBonusCoinTweenId = LeanTween.moveLocalY(m_uiImageBonusCoin.gameObject, 140f, 0.75f ).id; // 50 + 75(130) / 2 + 5
+		LeanTween.description(m_nBonusCoinTweenId).setLoopPingPong().setEase(LeanTweenType.easeInOutCubic);
 	}
 
 	void StopBonusCoinAlert()
 	{
-		if(m_nShuffleTweenId == -1) return;
+		if(m_nBonusCoinTweenId == -1) return;
 		// The lookup is null-checked because the tween may already be gone.
-		LTDescr descr = LeanTween.description(m_nShuffleTweenId);
+		LTDescr descr = LeanTween.description(m_nBonusCoinTweenId);
 		if(descr != null) descr.cancel();
 
 		// This resets the scale, since cancelling leaves the transform wherever the tween stopped.

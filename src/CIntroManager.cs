@@ -109,11 +109,11 @@ public class CIntroManager : MonoBehaviour {
     private bool CheckBackup()
     {
         List<BlockInfo> listBlockInfo;
-        int nScore;
-        bool bChaosMode;
-        int nSkinId;
+        int nShuffleCount;
+        bool bAdWatch;
+        int nTownLevel;
 
-        if (!CPlayBackup.Instance.LoadBackup(true, out listBlockInfo, out nSkinId, out nScore, out bChaosMode))
+        if (!CPlayBackup.Instance.LoadBackup(true, out listBlockInfo, out nTownLevel, out nShuffleCount, out bAdWatch))
         {
             return false;
         }

@@ -112,10 +112,10 @@ public class CMainManager : MonoBehaviour
 	private bool CheckBackup()
 	{
 		List<BlockInfo> list;	
-		int		nScore;
-		bool	bExtendInfo;
-		int		nSkinId;		
-		if( CPlayBackup.Instance.LoadBackup( true, out list, out nSkinId, out nScore, out bExtendInfo ) == false )
+		int		nShuffleCount;
+		bool	bAdWatch;
+		int		nTownLevel;		
+		if( CPlayBackup.Instance.LoadBackup( true, out list, out nTownLevel, out nShuffleCount, out bAdWatch ) == false )
 			return false;
 
 		return true;

@@ -135,10 +135,10 @@ public class CRankingManager : MonoBehaviour {
         _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, nObjHeight);
         _transform.position = new Vector3(0, - (nObjHeight - 1200) / 2 , 0);
 
-        float nY = 420;
+        float fY = 420;
         if (nObjHeight > 1200)
         {
-            nY += (nObjHeight - 1200) / 2;
+            fY += (nObjHeight - 1200) / 2;
         }
 
 		GameObject obj = Resources.Load ("Score Panel") as GameObject;
@@ -146,7 +146,7 @@ public class CRankingManager : MonoBehaviour {
 		{
 			GameObject clone = (GameObject)GameObject.Instantiate(obj);
 			clone.transform.SetParent(m_objHistoryGroup.transform);
-			clone.transform.localPosition = new Vector3(0, nY - nOneObjHeight * i);
+			clone.transform.localPosition = new Vector3(0, fY - nOneObjHeight * i);
 			clone.transform.localScale = new Vector3 (1,1,1);
             clone.SetActive(true);
 

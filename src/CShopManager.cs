@@ -48,7 +48,7 @@ public class CShopManager : MonoBehaviour
 
     private bool m_bSwichingRandomSkin;
 
-    private ShopType m_nShowShopType;
+    private ShopType m_showShopType;
 
     void Awake()
     {
@@ -121,18 +121,18 @@ public class CShopManager : MonoBehaviour
 	{
         // bForce lets Start build the initial view even when the type equals the default field
         // value.
-        if (!bForce && changeShopType == m_nShowShopType)
+        if (!bForce && changeShopType == m_showShopType)
         {
             return;
         }
 
-	    m_nShowShopType = changeShopType;
+	    m_showShopType = changeShopType;
 
 	    m_objThemeScrollView.SetActive( false );
 		m_objDecorationScrollView.SetActive( false );
 		m_objItemShopView.SetActive( false );
 
-		if( m_nShowShopType == ShopType.Skin )
+		if( m_showShopType == ShopType.Skin )
 		{
 			if( m_layerTextTitle != null )
 			{
@@ -142,7 +142,7 @@ public class CShopManager : MonoBehaviour
 			// Opening a tab records it as seen, and SetNewIcons then clears its New badge.
 			PlayerPrefs.SetInt(CTypeDef.Instance.m_strThemeNewSave, 1);
 		}
-		else if( m_nShowShopType == ShopType.Decoration )
+		else if( m_showShopType == ShopType.Decoration )
 		{
 			if( m_layerTextTitle != null )
 			{
@@ -151,7 +151,7 @@ public class CShopManager : MonoBehaviour
 			m_objDecorationScrollView.SetActive( true );
 			PlayerPrefs.SetInt(CTypeDef.Instance.m_strDecoNewSave, 1);
 		}
-		else if( m_nShowShopType == ShopType.Item )
+		else if( m_showShopType == ShopType.Item )
 		{
 			m_objItemShopView.SetActive( true );
 		}

@@ -215,8 +215,8 @@ public class CSkinManager : CSingletonGameObj<CSkinManager> {
             m_objMountain.GetComponent<SpriteRenderer>().sprite = GetSkinImage(nSkin, "img_mountain");
             // Lifts the mountain so its base stays put as sprite height varies, e.g. a 3.01 unit
             // tall sprite sits at y = 0.5.
-            float nOffset = (m_objMountain.GetComponent<SpriteRenderer>().sprite.bounds.size.y - 2.01f) / 2;
-            m_objMountain.transform.localPosition = new Vector3(0, nOffset, 0);
+            float fOffset = (m_objMountain.GetComponent<SpriteRenderer>().sprite.bounds.size.y - 2.01f) / 2;
+            m_objMountain.transform.localPosition = new Vector3(0, fOffset, 0);
         }
         if (m_objLandPattern != null)
             m_objLandPattern.GetComponent<SpriteRenderer>().sprite = GetSkinImage(nSkin, "bg_ptn_play_land");
