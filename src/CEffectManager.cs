@@ -60,10 +60,10 @@ public class CEffectManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Bursts icons from the parent's origin to random points in rcSpredadArea, then sends each to
+    /// Bursts icons from the parent's origin to random points in rcSpreadArea, then sends each to
     /// vecDestPos.
     /// </summary>
-    public void ActionSpreadEarnItem(string strImageName, Vector3 vecDestPos, int nEarnItemCount, Transform parent, Rect rcSpredadArea , float fScale = 1f)
+    public void ActionSpreadEarnItem(string strImageName, Vector3 vecDestPos, int nEarnItemCount, Transform parent, Rect rcSpreadArea , float fScale = 1f)
     {
         while (nEarnItemCount > 0)
         {
@@ -80,7 +80,7 @@ public class CEffectManager : MonoBehaviour
             PlanCityItemImage.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, Random.Range(-90, 90)));
             PlanCityItemImage.SetActive(true);
 
-            Vector3 vecRandomPos = new Vector3(Random.Range(rcSpredadArea.x, rcSpredadArea.x + rcSpredadArea.width), Random.Range(rcSpredadArea.y, rcSpredadArea.y + rcSpredadArea.height), 0f);
+            Vector3 vecRandomPos = new Vector3(Random.Range(rcSpreadArea.x, rcSpreadArea.x + rcSpreadArea.width), Random.Range(rcSpreadArea.y, rcSpreadArea.y + rcSpreadArea.height), 0f);
             // The scatter lasts 0.4 to 0.6 seconds, under the minimum 1 second delay, so it ends
             // before the flight to the counter.
             LTDescr tweener = LeanTween.moveLocal(PlanCityItemImage, vecRandomPos, Random.Range(0.4f, 0.6f)).setEase(LeanTweenType.easeOutQuad);

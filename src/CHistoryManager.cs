@@ -61,18 +61,18 @@ public class CHistoryManager {
 
     private History CreateHistory(int nHistoryCount, string strHistory)
     {
-        JSONObject jasonHistory = JSONObject.Parse(strHistory);
+        JSONObject jsonHistory = JSONObject.Parse(strHistory);
         History history = new History();
 
         // JSON numbers come back as doubles; the int cast truncates toward zero.
-        history.nScore = (int)jasonHistory.GetNumber("score");
-        history.nTownLevel = (int)jasonHistory.GetNumber("townLevel");
-        history.strFilename = jasonHistory.GetString("filename");
+        history.nScore = (int)jsonHistory.GetNumber("score");
+        history.nTownLevel = (int)jsonHistory.GetNumber("townLevel");
+        history.strFilename = jsonHistory.GetString("filename");
 
         // Entries saved without a skinId get -1.
-        if (jasonHistory.ContainsKey("skinId"))
+        if (jsonHistory.ContainsKey("skinId"))
         {
-            history.nSkinId = (int)jasonHistory.GetNumber("skinId");
+            history.nSkinId = (int)jsonHistory.GetNumber("skinId");
         }
         else
         {

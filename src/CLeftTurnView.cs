@@ -201,17 +201,17 @@ public class CLeftTurnView : MonoBehaviour {
         // m_nTweenId of -1 means no shake is running.
         if (m_nTweenId == -1)
         {
-            float f_shakeWidth = 5f;
-            float f_shakeCycle = 0.3f;
+            float fShakeWidth = 5f;
+            float fShakeCycle = 0.3f;
             
             // Moves 5 left over half a cycle, then ping-pongs between -5 and +5 around the saved
             // x, each swing 0.3 s. The first move's id marks the shake as running, so a stop
             // during it ends this shake before its loop starts.
-            int nFirstTweenId = m_nTweenId = LeanTween.moveLocalX(m_objLeftTurnInfo, m_vecLeftTurnInfoPos.x - f_shakeWidth, f_shakeCycle / 2f).id;
-            yield return new WaitForSeconds(f_shakeCycle/2f);
+            int nFirstTweenId = m_nTweenId = LeanTween.moveLocalX(m_objLeftTurnInfo, m_vecLeftTurnInfoPos.x - fShakeWidth, fShakeCycle / 2f).id;
+            yield return new WaitForSeconds(fShakeCycle/2f);
             if (m_nTweenId != nFirstTweenId)
                 yield break;
-            m_nTweenId = LeanTween.moveLocalX(m_objLeftTurnInfo, m_vecLeftTurnInfoPos.x + f_shakeWidth, f_shakeCycle).id;
+            m_nTweenId = LeanTween.moveLocalX(m_objLeftTurnInfo, m_vecLeftTurnInfoPos.x + fShakeWidth, fShakeCycle).id;
             LeanTween.description(m_nTweenId).setLoopPingPong().setEase(LeanTweenType.easeInOutCubic);
             m_bShakingAction = true;
         }

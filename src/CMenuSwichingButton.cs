@@ -16,7 +16,7 @@ public class CMenuSwichingButton : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        // Initialisze CMenuButtons
+        // Initialise the CMenuButtons
         m_listMenuButtons[0].SetButton(ShopType.Skin, CLocalizationManager.Instance.GetLocString("TEXT_THEMES"), OnClicked_menuButton);
         m_listMenuButtons[1].SetButton(ShopType.Decoration, CLocalizationManager.Instance.GetLocString("TEXT_DECORATIONS"), OnClicked_menuButton);
         m_listMenuButtons[2].SetButton(ShopType.Item, CLocalizationManager.Instance.GetLocString("TEXT_ITEMS"), OnClicked_menuButton);

@@ -79,7 +79,7 @@ public class CRankingManager : MonoBehaviour {
     }
 
     // Runs onSignedIn at once when signed in, else once the asynchronous sign-in succeeds.
-    void CheckAthenticated(System.Action onSignedIn)
+    void CheckAuthenticated(System.Action onSignedIn)
     {
         if (NPBinding.GameServices.LocalUser.IsAuthenticated == false)
         {
@@ -106,14 +106,14 @@ public class CRankingManager : MonoBehaviour {
 	public void OnClicked_Achievement()
 	{
         CMusicManager.Instance.PlayerEffect("Sounds/ButtonClicked");
-        CheckAthenticated(() => NPBinding.GameServices.ShowAchievementsUI((string _error) => { Debug.Log("Closed achievement UI." + _error); }));
+        CheckAuthenticated(() => NPBinding.GameServices.ShowAchievementsUI((string _error) => { Debug.Log("Closed achievement UI." + _error); }));
         CSingletonGameObj<CAnalyticsManager>.Instance.SetSingleEventData(CAnalyticsManager.gameService, "AchievementShow", 1);
 	}
 
 	public void OnClicked_GlobalRanking()
 	{
         CMusicManager.Instance.PlayerEffect("Sounds/ButtonClicked");
-        CheckAthenticated(() => NPBinding.GameServices.ShowLeaderboardUIWithID("<leaderboard-id>", eLeaderboardTimeScope.ALL_TIME,
+        CheckAuthenticated(() => NPBinding.GameServices.ShowLeaderboardUIWithID("<leaderboard-id>", eLeaderboardTimeScope.ALL_TIME,
             (string _error) => { Debug.Log("Closed leaderboard UI." + _error); }));
         CSingletonGameObj<CAnalyticsManager>.Instance.SetSingleEventData(CAnalyticsManager.gameService, "gameCenterShow", 1);
 	}

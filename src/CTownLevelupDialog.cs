@@ -121,7 +121,7 @@ public class CTownLevelupDialog : MonoBehaviour
 
 	/// <summary>
 	/// Runs once from Start, so these titles keep the language and font active at first start. The
-	/// second reward title is set per mode in cCalculateBonusLayout instead.
+	/// second reward title is set per mode in CalculateBonusLayout instead.
 	/// </summary>
 	void InitLocalizationText ()
 	{
@@ -242,7 +242,7 @@ public class CTownLevelupDialog : MonoBehaviour
 
             case CTypeDef.BonusType.Shuffle:
 			    // In TurnLimit mode the shuffle reward uses the turn icon and a fixed label, as in
-			    // cCalculateBonusLayout.
+			    // CalculateBonusLayout.
 			    if (gameMode == GameMode.TurnLimit) {
 					m_uiBounsIcon.GetComponent<Image>().sprite = Resources.Load("UI/TurnIcon", typeof(Sprite)) as Sprite;
 					m_uiTextAdBounsText.text = "CRAIN";
@@ -360,7 +360,7 @@ public class CTownLevelupDialog : MonoBehaviour
         m_uiTextFieldCount.text = string.Format ("+{0}", nBonusBlock);
         m_uiTextShuffleCount.text = string.Format ("+{0}", nBonusShuffle);
 
-		cCalculateBonusLayout (gameMode, bisItem, nPopulation, nBonusBlock, nBonusShuffle);
+		CalculateBonusLayout (gameMode, bisItem, nPopulation, nBonusBlock, nBonusShuffle);
 
 		SetAdBonusInfo(gameMode, bonusType, nBonusCount);
         
@@ -416,7 +416,7 @@ public class CTownLevelupDialog : MonoBehaviour
 		}
 	}
 
-	void cCalculateBonusLayout(GameMode gameMode, bool bisItem, int nPopulation, int nBonusBlock, int nBonusShuffle)
+	void CalculateBonusLayout(GameMode gameMode, bool bisItem, int nPopulation, int nBonusBlock, int nBonusShuffle)
 	{
 		if (gameMode == GameMode.TurnLimit) {
 			m_objTextReward2.GetComponent<Text> ().text = "CRAIN";
