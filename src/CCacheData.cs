@@ -101,8 +101,7 @@ public class CCacheData
 
         for (var i = 0; i < tvalue.Length; i++)
         {
-            JSONArray tvalue2 = null;
-            tvalue2 = tvalue[i].Array;
+            JSONArray tvalue2 = tvalue[i].Array;
             if (tvalue2 != null && tvalue2[0] != null && tvalue2[1] != null)
             {
                 // Strips every double quote, including any inside the value itself.

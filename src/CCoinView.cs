@@ -138,8 +138,7 @@ public class CCoinView : MonoBehaviour
 
 			float fRandomDelay = Random.Range(1f, 2f);
 
-			LTDescr leanTween;
-			leanTween = LeanTween.moveLocal(objCoinImage, gameObject.transform.localPosition, 0.5f);
+			LTDescr leanTween = LeanTween.moveLocal(objCoinImage, gameObject.transform.localPosition, 0.5f);
 			leanTween.setEase(LeanTweenType.easeOutQuad);
 			leanTween.setDelay(fRandomDelay);
 

@@ -92,7 +92,7 @@ public class CDecorationPanel : MonoBehaviour
         // full brightness.
         float fDimColorValue = 1f;
         if (!m_bPurchased)
-            fDimColorValue = (float)0.4;
+            fDimColorValue = 0.4f;
 
         m_uiBtnApply.gameObject.GetComponent<Image>().color = new Color(fDimColorValue, fDimColorValue, fDimColorValue, 1f);
         m_uiImagePreview.color = new Color(fDimColorValue, fDimColorValue, fDimColorValue, 1f);

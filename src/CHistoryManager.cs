@@ -127,7 +127,7 @@ public class CHistoryManager {
 
         for (int n = 0; n < m_listHistory.Count; n++)
         {
-            History history = (History)m_listHistory[n];
+            History history = m_listHistory[n];
             if (history == null)
                 continue;
             JSONObject jsonHistory = new JSONObject();
@@ -215,7 +215,7 @@ public class CHistoryManager {
         int nCount = m_listHistory.Count;
         for (int n = nCount - 1; n >= 0; n--)
         {
-            History history = (History)m_listHistory[n];
+            History history = m_listHistory[n];
             if (history.nScore > nScore)
             {
                 nUpperRank = (n + 1);

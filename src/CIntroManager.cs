@@ -21,7 +21,7 @@ public class CIntroManager : MonoBehaviour {
         {
             // Full HD ratio screens use the 1080x1920 splash; SetNativeSize resizes the image to
             // the sprite's pixel size.
-            m_uiImageSplash.sprite = (Sprite)(Resources.Load("splash_1080x1920", typeof(Sprite)) as Sprite);
+            m_uiImageSplash.sprite = Resources.Load("splash_1080x1920", typeof(Sprite)) as Sprite;
             m_uiImageSplash.SetNativeSize();
         }
 

@@ -130,7 +130,6 @@ public class CItemShopManager : MonoBehaviour
     {
         for (int i = 0; i < 4; ++i)
         {
-            ItemInfo info = m_listItemInfo[i];
             m_objPlannedCityItemBuyButtons[i].GetComponent<CItemBuyButton>().SetButtonDisable();
         }
     }

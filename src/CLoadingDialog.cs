@@ -42,12 +42,12 @@ public class CLoadingDialog : MonoBehaviour {
 
         if (IntroLoading)
         {
-            m_uiImageLoading.GetComponent<Image>().sprite = (Sprite)(Resources.Load("loading_cyan", typeof(Sprite)) as Sprite);
+            m_uiImageLoading.GetComponent<Image>().sprite = Resources.Load("loading_cyan", typeof(Sprite)) as Sprite;
             m_uiImageDim.gameObject.SetActive(false);
         }
         else
         {
-            m_uiImageLoading.GetComponent<Image>().sprite = (Sprite)(Resources.Load("loading_lightgray", typeof(Sprite)) as Sprite);
+            m_uiImageLoading.GetComponent<Image>().sprite = Resources.Load("loading_lightgray", typeof(Sprite)) as Sprite;
             // Alpha starts at 0 so the tween fades the dim in over 0.2 s.
             m_uiImageDim.color = new Color(1f, 1f, 1f, 0f);
             m_uiImageDim.gameObject.SetActive(true);

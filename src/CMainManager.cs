@@ -169,8 +169,8 @@ public class CMainManager : MonoBehaviour
 		m_objTextReviewTitle.GetComponent<CLayerText>().SetText(CLocalizationManager.Instance.GetLocString("TEXT_REVIEW_TITLE"), CLocalizationManager.Instance.GetFont());
 		m_objTextReviewDesc.GetComponent<Text>().text = CLocalizationManager.Instance.GetLocString("TEXT_REVIEW_DESC");
 		m_objTextReviewDesc.GetComponent<Text>().font = CLocalizationManager.Instance.GetFont();
-		m_objTextNotNow.GetComponent<CLayerText>().SetText(CLocalizationManager.Instance.GetLocString("TEXT_NOT_NOW"), CLocalizationManager.Instance.GetFont());;
-		m_objTextOk.GetComponent<CLayerText>().SetText(CLocalizationManager.Instance.GetLocString("TEXT_OK"), CLocalizationManager.Instance.GetFont());;
+		m_objTextNotNow.GetComponent<CLayerText>().SetText(CLocalizationManager.Instance.GetLocString("TEXT_NOT_NOW"), CLocalizationManager.Instance.GetFont());
+		m_objTextOk.GetComponent<CLayerText>().SetText(CLocalizationManager.Instance.GetLocString("TEXT_OK"), CLocalizationManager.Instance.GetFont());
 
 		m_objTextNewGame.GetComponent<Text>().text = CLocalizationManager.Instance.GetLocString("TEXT_NEW_GAME");
 		m_objTextNewGame.GetComponent<Text>().font = CLocalizationManager.Instance.GetFont();
@@ -594,7 +594,7 @@ public class CMainManager : MonoBehaviour
 		// 1.
 		float fAnimTime 	= fDuration / nRepeat;
 		float fMinMax = fMaxSize - fMinSize;
-		float fDivider = fMinMax / (float)nRepeat;
+		float fDivider = fMinMax / nRepeat;
 		
 		bool bAction = true;
 		for( int i = 0; i < nRepeat; ++i )
@@ -669,7 +669,7 @@ public class CMainManager : MonoBehaviour
 		// Texture size is taken from a 1920-pixel-high reference layout: on a 960-pixel-high
 		// screen the scale is 0.5. LoadImage below resizes the texture to the image file anyway,
 		// so these numbers only set the initial allocation.
-		float thisScreenScale 	= (float)Screen.height / 1920f;
+		float thisScreenScale 	= Screen.height / 1920f;
 		int nHighTexWidth 		= (int)(472f * thisScreenScale);
 		int nHighTexHeight 		= (int)(1080f * thisScreenScale);
 		
@@ -692,8 +692,7 @@ public class CMainManager : MonoBehaviour
 			return false;
 		}
 		
-		byte[] bytes; 
-    	bytes = File.ReadAllBytes(filePath);
+		byte[] bytes = File.ReadAllBytes(filePath);
     	texture.LoadImage( bytes );
 		
 		Sprite objSprite =  Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));

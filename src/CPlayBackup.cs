@@ -59,7 +59,7 @@ public class CPlayBackup {
 
         nTownLevel = GetBackupInfo(BackupDataType.TownLevel);
         nShuffleCount = GetBackupInfo(BackupDataType.Shuffle);
-        bAdWatch = (GetBackupInfo(BackupDataType.Ad) == 1) ? true : false;
+        bAdWatch = GetBackupInfo(BackupDataType.Ad) == 1;
 
         Debug.Log("TownLevel " + nTownLevel + " Shuffle " + nShuffleCount + " Ad " + bAdWatch);
 

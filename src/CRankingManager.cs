@@ -127,7 +127,7 @@ public class CRankingManager : MonoBehaviour {
 	private void CreateScorePanel(int nCount)
 	{
         int nOneObjHeight = 364;
-        int nObjHeight = (int)(nOneObjHeight * nCount);
+        int nObjHeight = nOneObjHeight * nCount;
 
         m_objHistoryPanel.Clear();
 
@@ -148,8 +148,6 @@ public class CRankingManager : MonoBehaviour {
 			clone.transform.SetParent(m_objHistoryGroup.transform);
 			clone.transform.localPosition = new Vector3(0, fY - nOneObjHeight * i);
 			clone.transform.localScale = new Vector3 (1,1,1);
-            clone.SetActive(true);
-
             clone.SetActive(true);
 			m_objHistoryPanel.Add(clone);
 		}

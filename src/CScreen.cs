@@ -24,7 +24,7 @@ public class CScreen {
     {
         get
         {
-            int currentRatio = Mathf.CeilToInt((float)Screen.width / (float)Screen.height * 100);
+            int currentRatio = Mathf.CeilToInt((float)Screen.width / Screen.height * 100);
             int standardRatio = Mathf.CeilToInt(9f / 16f * 100);
             if (currentRatio != standardRatio)
             {

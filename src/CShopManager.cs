@@ -603,7 +603,6 @@ public class CShopManager : MonoBehaviour
         Dictionary<int, DecorationInfo> dicDecoInfo = CDecorationManager.Instance.GetDecorationDictionary();
         foreach( KeyValuePair<int, DecorationInfo> entry in dicDecoInfo )
         {
-            DecorationInfo decoInfo = entry.Value;
             ConstructDecoration( entry.Key, false );
         }
 

@@ -12,11 +12,11 @@ public abstract class CSingleton<T>
     {
         get
         {
-            if (CSingleton<T>.instance == null)
+            if (instance == null)
             {
-                CSingleton<T>.instance = new T();
+                instance = new T();
             }
-            return CSingleton<T>.instance;
+            return instance;
         }
     }
 

@@ -113,7 +113,7 @@ public class CSkinPanel : MonoBehaviour
     {
         float fDimColorValue = 1f;
         if (!bShow)
-            fDimColorValue = (float)0.4;
+            fDimColorValue = 0.4f;
 
         m_uiImagePreview.color = new Color(fDimColorValue,fDimColorValue,fDimColorValue, 1f);
     }
