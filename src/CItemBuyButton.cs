@@ -48,7 +48,7 @@ public class CItemBuyButton : MonoBehaviour
 
         m_uiImgFreeIcon.gameObject.SetActive(false);
 
-        if (nItemCount == -99)
+        if (nItemCount == CItemManager.ITEM_COUNT_UNLIMITED)
         {
             m_uiTextItemCount.text = string.Format("<color=#FED903>{0}</color>", CLocalizationManager.Instance.GetLocString("TEXT_UNLIMITED"));
             m_uiTextItemCount.font = CLocalizationManager.Instance.GetFont();

@@ -76,9 +76,9 @@ public class CPlayBackup {
         JSON.JSONObject jsonObject = JSON.JSONObject.Parse(strInfoSerialize);
         listBlockInfo = new List<BlockInfo>();
 
-        for(int x=0; x<6; ++x) {
-            for(int y=0; y<6; ++y) {
-                string key = string.Format("{0}", x + y * 6);
+        for(int x=0; x<CGameManager.BOARD_SIZE; ++x) {
+            for(int y=0; y<CGameManager.BOARD_SIZE; ++y) {
+                string key = string.Format("{0}", x + y * CGameManager.BOARD_SIZE);
                 if(jsonObject.ContainsKey(key)) {
                     JSON.JSONObject info = jsonObject.GetObject(key);
                     listBlockInfo.Add(new BlockInfo(new AXIS(x,y), info.GetBoolean("enable"), (int)info.GetNumber("level"), 
@@ -145,7 +145,7 @@ public class CPlayBackup {
             blockInfo.Add("prop", (int)info.nProperty);
             blockInfo.Add("item", (int)info.itemType);
 
-            jsonObject.Add(string.Format("{0}", info.axis.X + info.axis.Y * 6), blockInfo);
+            jsonObject.Add(string.Format("{0}", info.axis.X + info.axis.Y * CGameManager.BOARD_SIZE), blockInfo);
         }
 
         PlayerPrefs.SetString("BlockInfo", jsonObject.ToString());

@@ -261,10 +261,10 @@ public class CShopManager : MonoBehaviour
                 return 0;
             case ShopType.Skin:
                 {
-                    // Six theme panels in 2 columns give 3 rows; a partial last row is rounded up.
-                    // The 6 must match the loop count in CreateSkinPanel.
-                    int nRowCount = 6 / m_nSkinColumncount;
-                    if ( 6 % m_nSkinColumncount != 0 )
+                    // One panel per theme, as CreateSkinPanel makes them: six in 2 columns give 3
+                    // rows; a partial last row is rounded up.
+                    int nRowCount = CSkinManager.MAX_SKIN_COUNT / m_nSkinColumncount;
+                    if ( CSkinManager.MAX_SKIN_COUNT % m_nSkinColumncount != 0 )
                     {
                         nRowCount++;
                     }
@@ -475,7 +475,7 @@ public class CShopManager : MonoBehaviour
         // The panel count, the list index and the skin info index must line up, because SetPanel,
         // OnPurchase and SetPanelStateToPurchase index m_listSkinPanel and GetSkinInfo() by the
         // same number.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < CSkinManager.MAX_SKIN_COUNT; i++)
         {
             GameObject gPanel = Instantiate(prefab) as GameObject;
             m_listSkinPanel.Add(gPanel);
