@@ -33,7 +33,7 @@ public class CItemShopManager : MonoBehaviour
 
     public GameObject m_objPurchaseDlg;
 
-    private Dictionary<int, ItemInfo> m_listItemInfo;
+    private Dictionary<int, ItemInfo> m_dicItemInfo;
 
     float m_fUpdateInterval = 0.0f;
 
@@ -51,12 +51,12 @@ public class CItemShopManager : MonoBehaviour
         CBilling.Instance.RequestForBillingProducts(new OnRequestComplete(OnRequestForBillingProductsComplete));
        
 
-        m_listItemInfo = new Dictionary<int, ItemInfo>();
+        m_dicItemInfo = new Dictionary<int, ItemInfo>();
 
-        m_listItemInfo.Add(0, new ItemInfo(true, 3, string.Empty));
-        m_listItemInfo.Add(1, new ItemInfo(false, 10, string.Empty));
-        m_listItemInfo.Add(2, new ItemInfo(false, 30, string.Empty));
-        m_listItemInfo.Add(3, new ItemInfo(false, CItemManager.ITEM_COUNT_UNLIMITED, string.Empty));
+        m_dicItemInfo.Add(0, new ItemInfo(true, 3, string.Empty));
+        m_dicItemInfo.Add(1, new ItemInfo(false, 10, string.Empty));
+        m_dicItemInfo.Add(2, new ItemInfo(false, 30, string.Empty));
+        m_dicItemInfo.Add(3, new ItemInfo(false, CItemManager.ITEM_COUNT_UNLIMITED, string.Empty));
         
         InitItemButtons();
     }
@@ -107,7 +107,7 @@ public class CItemShopManager : MonoBehaviour
     {
         for (int i = 0; i < 4; ++i)
         {
-            ItemInfo info = m_listItemInfo[i];
+            ItemInfo info = m_dicItemInfo[i];
             if (info.bFree == false && info.strPrice.Equals(string.Empty) == true)
             {
                 info.strPrice = CBilling.Instance.GetPriceString(GetProductId(i));
@@ -171,7 +171,7 @@ public class CItemShopManager : MonoBehaviour
     {
         Debug.Log("OnClicked_BuyButton " + nId);
 
-        ItemInfo info = m_listItemInfo[nId];
+        ItemInfo info = m_dicItemInfo[nId];
         if (info.bFree)
         {
             ProcessPurchaseComplete(nId, false);
@@ -211,7 +211,7 @@ public class CItemShopManager : MonoBehaviour
 
     void ProcessPurchaseComplete(int nId, bool bRestorePurchase)
     {
-        ItemInfo info = m_listItemInfo[nId];
+        ItemInfo info = m_dicItemInfo[nId];
 
         CItemManager.Instance.AddItemCount(info.bFree, info.nItemCount);
 

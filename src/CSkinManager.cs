@@ -42,14 +42,14 @@ public class CSkinManager : CSingletonGameObj<CSkinManager> {
 	[SerializeField] public List<GameObject> m_listSkinObject;
 
 	// local member.
-	List<SKIN_INFO> m_listPurchasedSkin;
+	List<SKIN_INFO> m_listSkinInfo;
 
 	public int SkinId 		{ get; set; }
 	public int RandomSkinId { get; set; }
 
     void Awake()
     {
-        m_listPurchasedSkin = new List<SKIN_INFO>();
+        m_listSkinInfo = new List<SKIN_INFO>();
 
         LoadSkin();
     }
@@ -96,7 +96,7 @@ public class CSkinManager : CSingletonGameObj<CSkinManager> {
 	public List<SKIN_INFO> AvaliableSkinInfos()
 	{
 		List<SKIN_INFO> list= new List<SKIN_INFO>();
-		foreach( SKIN_INFO info in m_listPurchasedSkin)
+		foreach( SKIN_INFO info in m_listSkinInfo)
 		{
 			// Id 0 is the random-choice slot, not a real theme, so it never enters the random
 			// pool.
@@ -157,7 +157,7 @@ public class CSkinManager : CSingletonGameObj<CSkinManager> {
                 skinInfo.strIap = string.Empty;
 
             Debug.Log(skinInfo.ToString());
-            m_listPurchasedSkin.Add(skinInfo);
+            m_listSkinInfo.Add(skinInfo);
         }
 
         // Defaults to theme 1 when no choice was saved.
@@ -166,7 +166,7 @@ public class CSkinManager : CSingletonGameObj<CSkinManager> {
 
     public List<SKIN_INFO> GetSkinInfo()
     {
-        return m_listPurchasedSkin;
+        return m_listSkinInfo;
     }
     
     public void SaveSkin()
@@ -179,8 +179,8 @@ public class CSkinManager : CSingletonGameObj<CSkinManager> {
 
         // Entries are keyed "0", "1", ... by list position, which matches nSkinId because LoadSkin
         // adds them in id order; the "Len" field is written but LoadSkin reads by key only.
-        jsonObject.Add("Len", m_listPurchasedSkin.Count);
-        foreach (SKIN_INFO skinInfo in m_listPurchasedSkin)
+        jsonObject.Add("Len", m_listSkinInfo.Count);
+        foreach (SKIN_INFO skinInfo in m_listSkinInfo)
         {
             JSONObject jsonData = new JSONObject();
 

@@ -13,7 +13,7 @@ public class CTurnItemProgress : MonoBehaviour {
 
     int     m_nMax = 100;
 
-    float fDelayCheck = 0f;
+    float m_fDelayCheck = 0f;
 	// Use this for initialization
 	void Start () {
 	
@@ -21,16 +21,16 @@ public class CTurnItemProgress : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        fDelayCheck += Time.deltaTime;
+        m_fDelayCheck += Time.deltaTime;
 
         // Steps at most once per Update, and only when about 0.016 s has built up.
-        if(fDelayCheck >= 0.016f)
+        if(m_fDelayCheck >= 0.016f)
         {
             if (m_nDest != (int)m_fCurrent)
             {
                 RefreshProgressStatus();
             }
-            fDelayCheck -= 0.016f;
+            m_fDelayCheck -= 0.016f;
         }	
 	}
 
